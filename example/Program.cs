@@ -19,6 +19,6 @@ while ((line = System.Console.ReadLine()) != null)
     else Keyboard.KeysDown.Add(line);
     Call("Update");
     Keyboard.KeysDown.Clear();
-    System.Console.WriteLine("Shown: " + player.m_visEquipment.m_helmet + " " + player.m_visEquipment.m_cape
+    System.Console.WriteLine("Shown: " + (player.m_visEquipment.m_helmet ?? "none") + " " + (player.m_visEquipment.m_cape ?? "none")
         + "; equipped: " + player.GetHelmet().m_name + " " + player.GetCape().m_name);
 }
